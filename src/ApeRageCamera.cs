@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Gives scripts scene-wide access to the camera object through Instance.
+/// </summary>
+public class ApeRageCamera : Singleton<ApeRageCamera>
+{
+}

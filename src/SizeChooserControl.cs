@@ -1,0 +1,171 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Vertical list of maze sizes; tapping one stores its index and opens the level chooser.
+/// </summary>
+public class SizeChooserControl : MonoBehaviour {
+
+
+    private const float SizeMul = 1.2f;
+
+    public GameObject PackageButton;
+
+    public ColliderButton RateButton;
+
+    private int currentControlFinger;
+
+    private Vector2 startFingerPos;
+    private Vector2 currentFingerPos;
+    private Vector2 normstartPos;
+    private float maxNormDist;
+
+    private float ButtonHeight;
+
+    private List<PackageButton> buttons;
+
+
+    void Start () {
+
+	ASGlobal.Instance.TrackScreen("SelectSize");
+
+	int i=0;
+	BoxCollider bc = PackageButton.GetComponent<BoxCollider>();
+	float h = bc.size.y * bc.transform.lossyScale.y ;
+	ButtonHeight = h;
+	float th = ButtonHeight * PrettyMazeGlobal.Sizes.Count;
+
+	buttons = new List<PackageButton>();
+	int done =0;
+	foreach(PrettyMazeGlobal.SizeDesc ps in (PrettyMazeGlobal.Sizes))
+	{
+	    
+	    GameObject go = (GameObject)Instantiate(PackageButton);
+	    PackageButton pb = go.GetComponent<PackageButton>();
+	    buttons.Add(pb);
+
+	    
+
+
+	    go.SetActive(true);
+	    TextMesh tm = go.GetComponentInChildren<TextMesh>();
+	    pb.Name.text = ps.Name + "  " + ps.Size.x + " x " + ps.Size.y;
+	    pb.Name.color  = ps.SColor;
+	    // Get Done for ps
+	    int d = PrettyMazeGlobal.GetTotalLevelDone(i);
+	    pb.Done.text = "" + d;
+	    done += d;
+	    pb.Done.color = ps.SColor;
+
+	    
+	    Vector3 p = go.transform.position;
+	    p.y = th*0.5f - ButtonHeight * (i);
+	    go.transform.position=p;
+
+	    i++;
+	}
+	// The rate button shows only after more than 20 levels are done across all sizes.
+	RateButton.gameObject.SetActive(done>20);
+	
+	
+	UpdateButtonPositions();
+    }
+    // Finds what size was clicked.
+    private int GetButtonID(Vector3 p)
+    {
+	float bh = ButtonHeight;
+	for(int i=0;i<buttons.Count;i++)
+	{
+	    PackageButton c = buttons[i];
+	    float d = Mathf.Abs(c.transform.position.y - p.y);
+	    if(d < bh*0.5f)
+	    {
+		return i;
+	    }
+	}
+	return -1;
+    }
+
+public void UpdateButtonPositions()
+    {
+	Vector2 Bottom = Camera.main.ViewportToWorldPoint(new Vector2(0,0));
+	Vector2 Up = Camera.main.ViewportToWorldPoint(new Vector2(1,1));
+	float scrwidth = Mathf.Abs(Bottom.x - Up.x);
+	
+    }
+
+    
+
+public void UpdateTouch()
+    {
+	MyTouchState.MyTouch []ts = MyTouchState.touches;
+
+		
+	Vector2 Bottom = Camera.main.ViewportToWorldPoint(new Vector2(0,0));
+	Vector2 Up = Camera.main.ViewportToWorldPoint(new Vector2(1,1));
+	float scrwidth = Mathf.Abs(Bottom.x - Up.x);
+
+	foreach(MyTouchState.MyTouch t in ts)
+	{
+	    if(t.phase==TouchPhase.Began)
+	    {
+		currentControlFinger = t.fingerId;
+		startFingerPos = Camera.main.ScreenToWorldPoint(t.position);
+		currentFingerPos = startFingerPos;
+				
+
+		normstartPos = t.position/Screen.width;
+		maxNormDist = 0;
+	    }
+	    else if(t.phase==TouchPhase.Moved ||t.phase==TouchPhase.Stationary)
+	    {
+		if(t.fingerId == currentControlFinger)
+		{
+
+		    currentFingerPos = Camera.main.ScreenToWorldPoint(t.position);
+		    Vector2 stmp=t.position/Screen.width;
+		    
+		    float md = Vector2.Distance(stmp,normstartPos);
+		    maxNormDist = Mathf.Max(md,maxNormDist);
+		}
+	    }
+	    else 
+	    if(t.fingerId == currentControlFinger)
+	    {
+		currentControlFinger = -1;
+		// Finger has released.
+		
+		    // Check if in list
+			{
+			    // The release point picks the button and no drag threshold applies, so a swipe
+			    // ending on a row also selects it.
+			    int ID = GetButtonID(Camera.main.ScreenToWorldPoint(t.position));
+			    if(ID!=-1)
+			    { // we now that the button has been clicked
+				PrettyMazeGlobal.CurrentSizeID = ID;
+				Application.LoadLevel("ChooseInfinitLevel");
+
+			    }
+			}
+
+			    
+		
+		
+	    }
+	}
+
+    }
+    void Update () {
+	UpdateTouch();
+
+	if(Input.GetKeyUp(KeyCode.Escape))
+	    {
+		Application.Quit();
+	    }
+
+	if(RateButton.GetClicked())
+	    {
+		ASGlobal.Instance.RateIt();
+	    }
+    }
+}

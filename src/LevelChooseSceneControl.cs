@@ -82,12 +82,10 @@ public class LevelChooseSceneControl : MonoBehaviour
 	UpdateButtonPositions();
 
 	int next = PrettyMazeGlobal.CurrentPackage;
-	int cspage = -1;
+	int cspage = PrettyMazeGlobal.GetLastLevelPlayedForSize(PrettyMazeGlobal.CurrentSizeID);
 	if(cspage == -1)
 	    cspage = 0;
 
-	// cspage is always 0 here, so newPage is always 0 and the camera always opens on the first
-	// page.
 	int newPage = cspage/16;
 	if(newPage >= currentPackage.pages.Count)
 	    newPage = currentPackage.pages.Count -1;

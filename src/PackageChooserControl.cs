@@ -146,8 +146,7 @@ public void UpdateTouch()
 			    int ID = GetButtonID(Camera.main.ScreenToWorldPoint(t.position));
 			    if(ID!=-1)
 			    { // we now that the button has been clicked
-				// The pack index is stored as CurrentSizeID.
-				PrettyMazeGlobal.CurrentSizeID = ID;
+				PrettyMazeGlobal.CurrentPackage = ID;
 				Application.LoadLevel("ChooseInfinitLevel");
 
 			    }

@@ -92,7 +92,7 @@ public class UserControlled : MovingGameObject
 	// Update is called once per frame
 	void Update ()
 	{
-		if (!Singleton<PureMazeGame>.Instance.AllowMoving())
+		if (Singleton<PureMazeGame>.IsThereInstance() && !Singleton<PureMazeGame>.Instance.AllowMoving())
 		{
 			return;
 		}

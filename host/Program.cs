@@ -290,7 +290,7 @@ public static class Program {
 	static void BuildCatchMiceGame() {
 		MakeTouchState();
 		Camera cam = MakeCamera("Camera", false, true);
-		cam.transform.position = new Vector3(10, 10, -20);
+		cam.transform.position = new Vector3(10, 10, 20);
 		MovingMazeCameraControl follow = cam.gameObject.AddComponent<MovingMazeCameraControl>();
 
 		GameObject templates = new GameObject("Templates");

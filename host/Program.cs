@@ -18,7 +18,12 @@ public static class Program {
 			Console.WriteLine("usage: dotnet run --project host -- SCENE");
 			return 2;
 		}
-		Start(args[0]);
+		try {
+			Start(args[0]);
+		} catch (ArgumentException e) {
+			Console.WriteLine(e.Message);
+			return 2;
+		}
 		string line;
 		while ((line = Console.ReadLine()) != null) {
 			if (!Command(line))

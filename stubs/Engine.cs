@@ -34,15 +34,14 @@ namespace StandIn {
 		public static readonly List<DrawnLabel> Labels = new List<DrawnLabel>();
 		public static RuntimePlatform Platform = RuntimePlatform.LinuxPlayer;
 		public static bool QuitRequested;
-		public static string LoadedScene;
 		/// <summary>How many scenes have been loaded since the last Reset.</summary>
 		public static int Loads;
 		/// <summary>Called with the scene's name before it is built.</summary>
 		public static Action<string> SceneLoading;
 
 		/// <summary>
-		/// Empties the scene, the scene list, the preferences, the input and the level clock; the
-		/// real-time clock goes on.
+		/// Empties the scene, the scene list, the preferences and the input, and reseeds Random;
+		/// the clocks go on.
 		/// </summary>
 		public static void Reset() {
 			Unload();
@@ -54,13 +53,11 @@ namespace StandIn {
 			touches = new Touch[0];
 			Platform = RuntimePlatform.LinuxPlayer;
 			QuitRequested = false;
-			LoadedScene = null;
+			SceneLoading = null;
 			Loads = 0;
 			pendingLevel = -1;
 			Application.loadedLevel = 0;
 			UnityEngine.Random.rng = new System.Random(12345);
-			Screen.width = 480;
-			Screen.height = 800;
 		}
 
 		/// <summary>The order of registration gives the index that LoadLevel(int) uses.</summary>
@@ -80,10 +77,9 @@ namespace StandIn {
 			Unload();
 			pendingLevel = -1;
 			Application.loadedLevel = index;
-			LoadedScene = scenes[index].Key;
 			Loads++;
 			if (SceneLoading != null)
-				SceneLoading(LoadedScene);
+				SceneLoading(scenes[index].Key);
 			Time.timeSinceLevelLoad = 0;
 			loading = true;
 			try {

@@ -4,7 +4,6 @@
 // that src/ and host/ call. The frame loop that drives them is StandIn.Engine.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using StandIn;
 
 namespace UnityEngine {

@@ -50,6 +50,10 @@ public class ScreenTests
         Assert.Contains("text \"Easy Mazes\" at 64 496", shown);
         Assert.Contains("text \"13x13 to 15x15\" at 64 380", shown);
         Assert.Contains("text \"0/48\" at 416 400", shown);
+        // This screen counts no done levels, so its rate button stays hidden until shown by hand.
+        Assert.DoesNotContain("Rate", shown);
+        Find<PackageChooserControl>().RateButton.gameObject.SetActive(true);
+        Assert.Contains("android: rateItUnity()", Run(null, "wait 0.1", "tap 360 40"));
         shown = Run(null, "tap 240 400", "wait 1");
         Assert.Contains("scene ChooseInfinitLevel", shown);
         Assert.Contains("text \"Medium Mazes\"", shown);

@@ -217,8 +217,15 @@ public class ScreenTests
         Assert.Equal(new Vector2i(20, 20), new Vector2i(maze.GetWidth(), maze.GetHeight()));
         Assert.Equal(entrance, cat.GetRoundedPosition());
         Assert.False(maze.GetField(entrance + cat.GetDirection()));
+        Vector2i p1 = new Vector2i(), p2 = new Vector2i();
+        for (int x = 1; x < 19; x++)
+            for (int y = 1; y < 19; y++)
+                Assert.False(maze.CheckIfRemoveableDeadEnd(new Vector2i(x, y), ref p1, ref p2));
+        // Opening the removable dead ends gave more open fields than the generator left.
+        Assert.True(RulesTests.Reachable(maze, entrance).Count > RulesTests.Reachable(new SimpleLabyrinth(20, 20, 123, true), entrance).Count);
         Func<AIControlled[]> mice = () => (AIControlled[])UnityEngine.Object.FindObjectsOfType(typeof(AIControlled));
         int before = mice().Length;
+        Assert.InRange(before, 20, 30);
         Vector2 wanderer = mice()[0].GetRealPosition();
         Run(null, "wait 1");
         Assert.NotEqual(wanderer, mice()[0].GetRealPosition());

@@ -278,6 +278,8 @@ namespace StandIn {
 			copy.isStatic = source.isStatic;
 			map[source] = copy;
 			map[source.transform] = copy.transform;
+			copy.transform.localPosition = source.transform.localPosition;
+			copy.transform.localRotation = source.transform.localRotation;
 			copy.transform.localScale = source.transform.localScale;
 			foreach (Component c in source.components) {
 				if (c is Transform)
@@ -288,13 +290,8 @@ namespace StandIn {
 				Register(k);
 				map[c] = k;
 			}
-			foreach (Transform child in source.transform.children) {
-				GameObject childCopy = CopyTree(child.gameObject, map);
-				childCopy.transform.localPosition = child.localPosition;
-				childCopy.transform.localRotation = child.localRotation;
-				childCopy.transform.localScale = child.localScale;
-				childCopy.transform.Attach(copy.transform);
-			}
+			foreach (Transform child in source.transform.children)
+				CopyTree(child.gameObject, map).transform.Attach(copy.transform);
 			return copy;
 		}
 

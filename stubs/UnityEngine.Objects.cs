@@ -141,10 +141,7 @@ namespace UnityEngine {
 		}
 
 		public T GetComponent<T>() {
-			foreach (Component c in components)
-				if (c is T)
-					return (T)(object)c;
-			return default(T);
+			return (T)(object)GetComponent(typeof(T));
 		}
 
 		/// <summary>Depth first, on active objects only.</summary>

@@ -36,7 +36,8 @@ public class ComponentTests
             Engine.Frame(Dt);
     }
 
-    static string Printed(Action action)
+    /// <summary>What the action printed to standard output.</summary>
+    internal static string Printed(Action action)
     {
         StringWriter output = new StringWriter();
         TextWriter old = Console.Out;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using StandIn;
 using UnityEngine;
@@ -12,22 +11,14 @@ public class ScreenTests
     /// <summary>Starts the scene, runs the commands and returns all that was printed.</summary>
     internal static string Run(string scene, params string[] commands)
     {
-        StringWriter output = new StringWriter();
-        TextWriter old = Console.Out;
-        Console.SetOut(output);
-        try
+        return ComponentTests.Printed(() =>
         {
             if (scene != null)
                 Program.Start(scene);
             foreach (string c in commands)
                 if (!Program.Command(c))
                     break;
-        }
-        finally
-        {
-            Console.SetOut(old);
-        }
-        return output.ToString();
+        });
     }
 
     static T Find<T>() where T : UnityEngine.Object

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class OrthoCameraControl : Singleton<MovingMazeCameraControl> {
+public class OrthoCameraControl : Singleton<OrthoCameraControl> {
 	
 	public const float MinOrthoSize = 85f;
 	public const float MaxOrthoSize = 260f;

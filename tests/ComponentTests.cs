@@ -166,6 +166,7 @@ public class ComponentTests
             control.LowerBounds = new Vector3(-50, -50, -100);
             control.UpperBounds = new Vector3(50, 50, 100);
         });
+        Assert.Same(control, OrthoCameraControl.Instance);
         Camera camera = control.camera;
         control.SetTarget(new Vector3(200, 10, -10), true, 100, 0.1f, 2, true);
         Assert.Equal(new Vector3(50, 10, -10), control.GetTargetPos());

@@ -82,10 +82,8 @@ public class ColliderButton : MonoBehaviour
         if ( UpdateAction == null )
             UpdateActions();
 
-        if ( UpdateAction == NoAction )
-            return;
-        
-        UpdateAction();
+        if ( UpdateAction != NoAction )
+            UpdateAction();
 
         ClickStateUpdate();
     }

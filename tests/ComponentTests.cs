@@ -99,6 +99,7 @@ public class ComponentTests
             corner = Button(ColliderButton.HorizontalAlignType.Right, ColliderButton.VerticalAlignType.Bottom, Vector2.zero);
             centre = Button(ColliderButton.HorizontalAlignType.Center, ColliderButton.VerticalAlignType.Center, new Vector2(20, -40));
             topLeft = Button(ColliderButton.HorizontalAlignType.Left, ColliderButton.VerticalAlignType.Top, Vector2.zero);
+            topLeft.StartOnly = true;
         });
         Frames(1);
         // 10 world units of view height over 400 gives a scale of 0.025: the 120 x 40 box is 3 x 1.
@@ -122,6 +123,9 @@ public class ComponentTests
         Assert.False(corner.GetClicked());
         Drag(new Vector3(250, 330, 0), new Vector3(230, 325, 0));
         Assert.True(ColliderButton.GetClicked(new List<ColliderButton> { corner, centre, topLeft }));
+        // A button that aligns only at its start still counts its clicks.
+        Drag(new Vector3(120, 760, 0), new Vector3(120, 760, 0));
+        Assert.True(topLeft.GetClicked());
     }
 
     [Fact]

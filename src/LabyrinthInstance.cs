@@ -68,7 +68,7 @@ public class LabyrinthInstance : Singleton<LabyrinthInstance> {
         WayNone = CreateElement(CreateWayNone(), null, null);
         Way00 = CreateElement(CreateWay00(), CreateWall00(), CreateFloor00());
         Way0010 = CreateElement(CreateWay0010(), CreateWall0010(), CreateFloor0010());
-        Way0011 = CreateElement(CreateWay0011(), null, null);
+        Way0011 = CreateElement(CreateWay0011(), AddHalfTurnCopy(CreateWall00()), AddHalfTurnCopy(CreateFloor00()));
         Way001011 = CreateElement(CreateWay001011(), CreateWall001011(), CreateFloor001011());
         WayAll = CreateElement(CreateWayAll(), CreateWallAll(), CreateFloorAll());
 
@@ -77,8 +77,8 @@ public class LabyrinthInstance : Singleton<LabyrinthInstance> {
         int h = mLabyrinth.GetHeight() - 1;
 
         // The loop runs from -1 to width-1 inclusive, so there is one piece per corner, including
-        // the outer border. Piece (x, y) sits at (x+0.5, y+0.5) and is bounded by fields (x,y),
-        // (x+1,y), (x+1,y+1) and (x,y+1).
+        // the outer border. Piece (x, y) sits at (x+0.5, y+0.5) path segments and is bounded by
+        // fields (x,y), (x+1,y), (x+1,y+1) and (x,y+1).
         for (int x = -1; x <= w; x++) {
             for (int y = -1; y <= h; y++) {
                 // Border pieces take offset 4, which selects the second half of each template
@@ -159,7 +159,7 @@ public class LabyrinthInstance : Singleton<LabyrinthInstance> {
                 }
                 // Add the mesh to the correct collection to be combined later.
                 if (c_go != null) {
-                    AddMeshes(c_go, new Vector3(x + 0.5f, y + 0.5f, 0));
+                    AddMeshes(c_go, new Vector3((x + 0.5f) * PathSegmentLength, (y + 0.5f) * PathSegmentLength, 0));
                 }
             }
         }
@@ -520,6 +520,27 @@ public class LabyrinthInstance : Singleton<LabyrinthInstance> {
         TriangleCounterTurn(t);
         m.vertices = v;
         m.triangles = t;
+        return m;
+    }
+    /// <summary>
+    /// Adds a copy of the mesh turned half round about the piece's centre. A corner at (-s, -s)
+    /// then has its twin at (s, s), as the diagonal piece needs.
+    /// </summary>
+    static Mesh AddHalfTurnCopy(Mesh m) {
+        Vector3[] v = m.vertices;
+        int[] t = m.triangles;
+        Vector3[] nv = new Vector3[v.Length * 2];
+        int[] nt = new int[t.Length * 2];
+        for (int i = 0; i < v.Length; i++) {
+            nv[i] = v[i];
+            nv[i + v.Length] = new Vector3(-v[i].x, -v[i].y, v[i].z);
+        }
+        for (int i = 0; i < t.Length; i++) {
+            nt[i] = t[i];
+            nt[i + t.Length] = t[i] + v.Length;
+        }
+        m.vertices = nv;
+        m.triangles = nt;
         return m;
     }
     Mesh CreateWay001011() {

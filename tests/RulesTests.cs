@@ -195,8 +195,9 @@ public class RulesTests
         LabyrinthInstance laby = new GameObject().AddComponent<LabyrinthInstance>();
         Material mat = new Material();
         laby.CreateMaze(new DrawnMaze(Loop), mat, mat, mat, 0.5f, 1.0f, 1.5f, 0.1f, 0.5f, 0.5f, 0.1f);
-        Dictionary<string, Mesh> meshes = ((MeshFilter[])UnityEngine.Object.FindObjectsOfType(typeof(MeshFilter)))
+        Func<Dictionary<string, Mesh>> built = () => ((MeshFilter[])UnityEngine.Object.FindObjectsOfType(typeof(MeshFilter)))
             .Where(mf => mf.name.StartsWith("MAZE_")).ToDictionary(mf => mf.name, mf => mf.mesh);
+        Dictionary<string, Mesh> meshes = built();
         Assert.Equal(new[] { "MAZE_BOTTOM", "MAZE_TOP", "MAZE_WALL" }, meshes.Keys.OrderBy(k => k));
         Assert.All(meshes["MAZE_TOP"].vertices, v => Assert.Equal(1.5f, v.z));
         Assert.All(meshes["MAZE_BOTTOM"].vertices, v => Assert.Equal(0f, v.z));
@@ -206,6 +207,39 @@ public class RulesTests
         // The normals that the pieces' RecalculateNormals gave are carried over: tops face the camera side.
         Assert.All(meshes["MAZE_TOP"].normals, n => Assert.True(n.z > 0.99f));
         Assert.Equal(meshes["MAZE_TOP"].vertexCount, meshes["MAZE_TOP"].uv.Length);
+
+        // At two units a path segment, the top covers each closed field around its centre and the
+        // floor each open one, also where open fields meet only across a corner.
+        Engine.Reset();
+        DrawnMaze diagonal = new DrawnMaze("#####", "#.#.#", "##.##", "#.#.#", "#####");
+        new GameObject().AddComponent<LabyrinthInstance>().CreateMaze(diagonal, mat, mat, mat, 1.0f, 2.0f, 1.5f, 0.1f, 0.5f, 0.5f, 0.1f);
+        meshes = built();
+        for (int x = 1; x < 4; x++)
+            for (int y = 1; y < 4; y++)
+                foreach (Vector2 d in new[] { new Vector2(0.4f, 0.4f), new Vector2(-0.4f, 0.4f), new Vector2(0.4f, -0.4f), new Vector2(-0.4f, -0.4f) })
+                {
+                    Assert.Equal(diagonal.GetField(x, y), Covers(meshes["MAZE_TOP"], 2 * x + d.x, 2 * y + d.y));
+                    Assert.Equal(!diagonal.GetField(x, y), Covers(meshes["MAZE_BOTTOM"], 2 * x + d.x, 2 * y + d.y));
+                }
+    }
+
+    /// <summary>Whether a triangle of the mesh, seen from above, holds the point (x, y).</summary>
+    static bool Covers(Mesh mesh, float x, float y)
+    {
+        Vector3[] v = mesh.vertices;
+        int[] t = mesh.triangles;
+        for (int i = 0; i < t.Length; i += 3)
+        {
+            bool[] side = new bool[3];
+            for (int k = 0; k < 3; k++)
+            {
+                Vector3 a = v[t[i + k]], b = v[t[i + (k + 1) % 3]];
+                side[k] = (b.x - a.x) * (y - a.y) - (b.y - a.y) * (x - a.x) >= 0;
+            }
+            if (side[0] == side[1] && side[1] == side[2])
+                return true;
+        }
+        return false;
     }
 
     [Fact]

@@ -97,8 +97,8 @@ public class AIControlled : MovingGameObject
             return;
         }
 
-        // Scales a random fraction to an index into the candidates.
-        int rnd = (int)(UnityEngine.Random.Range(0.0f, 1.0f) * possiblePositions.Count);
+        // Picks one of the candidates at random.
+        int rnd = UnityEngine.Random.Range(0, possiblePositions.Count);
         Vector2i v = possiblePositions[rnd];
 
         dx = v.x - mLastPosX;

@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Builds a DFS maze and parks the camera on an oblique view of it.
 /// </summary>
-public class IconCreationGame : Singleton<PureMazeGame>
+public class IconCreationGame : Singleton<IconCreationGame>
 {
     public int Width;
     public int Height;

@@ -212,9 +212,7 @@ public abstract class MazeBase{
 
 	
 
-	// Range can return exactly 1, making s equal to c; then no cell matches and default(Vector2i)
-	// is returned.
-	int s = (int)(UnityEngine.Random.Range(0f,1f)*c);
+	int s = UnityEngine.Random.Range(0,c);
 
 	c=0;
 	for(int x=1;x< GetWidth()-1;x++)

@@ -35,9 +35,9 @@ public class TargetCubeAnimation : MonoBehaviour
 		float sc = Mathf.Cos(Time.time * 7);
 		float scale = 0.6f + 0.05f * sc;
 		transform.localScale = new Vector3(scale, scale, scale);
-		// Uses the vector's length as the angle in degrees and its direction as the axis, so spin
-		// per frame does not scale with frame time.
-		Quaternion q = Quaternion.AngleAxis(rotSpeed.magnitude, rotSpeed * Time.deltaTime);
+		// Uses the vector's length as the speed in degrees a second and its direction as the axis,
+		// so the spin follows time and not the frame rate.
+		Quaternion q = Quaternion.AngleAxis(rotSpeed.magnitude * Time.deltaTime, rotSpeed);
 		transform.rotation = transform.rotation * q;
 	}
 }

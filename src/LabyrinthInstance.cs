@@ -96,7 +96,7 @@ public class LabyrinthInstance : Singleton<LabyrinthInstance> {
                 int wall1 = 0;
                 int wall2 = 0;
 
-                int wall = 0;
+                int openField = 0;
 
                 for (int o = 0; o < 4; o++) {
                     int dx = o % 2;
@@ -120,7 +120,7 @@ public class LabyrinthInstance : Singleton<LabyrinthInstance> {
                     } else {
                         // Holds the last open field index. When walls == 3 this is the single open
                         // field.
-                        wall = o;
+                        openField = o;
                     }
                 }
 
@@ -152,7 +152,7 @@ public class LabyrinthInstance : Singleton<LabyrinthInstance> {
                 } else if (walls == 3) {
                     // The three-wall template is rotated relative to the open field. For example,
                     // open field 2 gives rotation 3.
-                    int rot = (wall + 1) % 4;
+                    int rot = (openField + 1) % 4;
                     c_go = Way001011[(rot) + offset];
                 } else {
                     c_go = WayAll[(0) + offset];

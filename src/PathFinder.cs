@@ -133,7 +133,7 @@ public class PathFinder
 		return last;
 	}
 	
-	public void SetMinizeValue(Knot k)
+	public void SetMinimizeValue(Knot k)
 	{
 		switch(currentMode)
 		{
@@ -311,7 +311,7 @@ public class PathFinder
 	
 	public void AddKnot(Knot k)
 	{
-		SetMinizeValue(k);
+		SetMinimizeValue(k);
 		Knot pBestLeave = currentBestLeave;
 		if (pBestLeave == null)
 		{

@@ -107,7 +107,7 @@ public class PrettyMazeGlobal {
 		return GetLevelSizeKey(sizeid) + ":" + "Total";
 	}
 	
-	private static string GetLastLevelStarted(int sizeid)
+	private static string GetLastLevelStartedKey(int sizeid)
 	{
 		return GetLevelSizeKey(sizeid) + ":" + "LastLevel";
 	}
@@ -146,11 +146,11 @@ public class PrettyMazeGlobal {
 	
 	public static void SetLastLevelPlayedForSize(int sizeid, int levelid)
 	{
-		PlayerPrefs.SetInt(GetLastLevelStarted(sizeid), levelid);
+		PlayerPrefs.SetInt(GetLastLevelStartedKey(sizeid), levelid);
 	}
 	
 	public static int GetLastLevelPlayedForSize(int sizeid)
 	{
-		return PlayerPrefs.GetInt(GetLastLevelStarted(sizeid), 0);
+		return PlayerPrefs.GetInt(GetLastLevelStartedKey(sizeid), 0);
 	}
 }

@@ -14,7 +14,7 @@ public class SimpleLabyrinth : MazeBase
 	private List<int> mPossibleList;
 	private Dictionary<int, int> mPossibleMap;
 	
-	private Vector2i[] mTest;
+	private Vector2i[] mNeighbourOffsets;
 
 	public SimpleLabyrinth (int width, int height, int seed, bool hasEntrance) : base (width, height, seed, hasEntrance)
 	{
@@ -91,14 +91,14 @@ public class SimpleLabyrinth : MazeBase
 	
 	private void Generate ()
 	{
-		mTest = new Vector2i[4];
+		mNeighbourOffsets = new Vector2i[4];
 		
 		// Neighbour order left, down, right, up, so opposite directions differ by exactly 2 in
 		// index.
-		mTest[0].Set(-1, 0);
-		mTest[1].Set(0, 1);
-		mTest[2].Set(1, 0);
-		mTest[3].Set(0, -1);
+		mNeighbourOffsets[0].Set(-1, 0);
+		mNeighbourOffsets[1].Set(0, 1);
+		mNeighbourOffsets[2].Set(1, 0);
+		mNeighbourOffsets[3].Set(0, -1);
 		
 		for (int x = 0; x < mWidth; x++)
 		{
@@ -222,9 +222,9 @@ public class SimpleLabyrinth : MazeBase
 		int hitID = 0;
 		int secondHitID = 0;
 		int hitCount = 0;
-		for (int i = 0; i < mTest.Length; i++)
+		for (int i = 0; i < mNeighbourOffsets.Length; i++)
 		{
-			if (GetField(x + mTest[i].x, y + mTest[i].y))
+			if (GetField(x + mNeighbourOffsets[i].x, y + mNeighbourOffsets[i].y))
 			{
 				if (hitCount == 0)
 				{
@@ -251,22 +251,22 @@ public class SimpleLabyrinth : MazeBase
 			
 			// With two walls at a right angle, the three diagonal-side cells are checked so the
 			// new wall does not touch a further wall at a corner.
-			int tx = mTest[hitID].x - mTest[secondHitID].x;
-			int ty = mTest[hitID].y - mTest[secondHitID].y;
+			int tx = mNeighbourOffsets[hitID].x - mNeighbourOffsets[secondHitID].x;
+			int ty = mNeighbourOffsets[hitID].y - mNeighbourOffsets[secondHitID].y;
 			if (GetField(x + tx, y + ty))
 			{
 				return false;
 			}
 			
-			tx = -mTest[hitID].x + mTest[secondHitID].x;
-			ty = -mTest[hitID].y + mTest[secondHitID].y;
+			tx = -mNeighbourOffsets[hitID].x + mNeighbourOffsets[secondHitID].x;
+			ty = -mNeighbourOffsets[hitID].y + mNeighbourOffsets[secondHitID].y;
 			if (GetField(x + tx, y + ty))
 			{
 				return false;
 			}
 			
-			tx = -mTest[hitID].x - mTest[secondHitID].x;
-			ty = -mTest[hitID].y - mTest[secondHitID].y;
+			tx = -mNeighbourOffsets[hitID].x - mNeighbourOffsets[secondHitID].x;
+			ty = -mNeighbourOffsets[hitID].y - mNeighbourOffsets[secondHitID].y;
 			if (GetField(x + tx, y + ty))
 			{
 				return false;
@@ -277,8 +277,8 @@ public class SimpleLabyrinth : MazeBase
 		
 		if (hitCount == 1)
 		{
-			int tx = -mTest[hitID].x;
-			int ty = -mTest[hitID].y;
+			int tx = -mNeighbourOffsets[hitID].x;
+			int ty = -mNeighbourOffsets[hitID].y;
 
 
 			

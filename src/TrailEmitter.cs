@@ -65,11 +65,9 @@ public class TrailEmitter : MonoBehaviour
 			GenTime += Time.deltaTime;
 			
 			
-			float Ratee = this.Rate;
-			
 			// Accumulates time and spawns one ghost per Rate seconds, so several may spawn in one
 			// long frame; a Rate of zero or less would never leave the loop.
-			while (Ratee < GenTime)
+			while (Rate < GenTime)
 			{
 				Vector3 position = transform.position;
 				Vector3 dir = new Vector3(0,0,1);
@@ -84,7 +82,7 @@ public class TrailEmitter : MonoBehaviour
 				// Ghosts are parented so they follow the emitter, while trail pieces stay where
 				// they were dropped.
 				newGhost.transform.parent = transform;
-				GenTime -= Ratee;
+				GenTime -= Rate;
 			}
 		}
 		

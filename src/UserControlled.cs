@@ -147,7 +147,7 @@ public class UserControlled : MovingGameObject
 		
 		// A sideways swipe while moving; it adds speed if the turn is open one cell ahead, or
 		// brakes if the turn is beside the current cell.
-		bool hasAcccelerated = (lastD != Direction.Stop &&
+		bool isSidewaysSwipe = (lastD != Direction.Stop &&
 		                        fingerD != Direction.Stop &&
 		                        fingerD != lastD &&
 		                        fingerD != OppositeDir(lastD));
@@ -162,7 +162,7 @@ public class UserControlled : MovingGameObject
 			{
 				mSpeed = AddEnergy(mSpeed, -fingerSpeed);
 			}
-			else if (hasAcccelerated)
+			else if (isSidewaysSwipe)
 			{
 				if (CanMoveTo(mLastPosX + mDirectionX + sdx, mLastPosY + mDirectionY + sdy))
 				{
@@ -228,27 +228,27 @@ public class UserControlled : MovingGameObject
 				
 				int nx1 = mDirectionY;
 				int ny1 = -mDirectionX;
-				bool possil1 = CanMoveTo(mLastPosX + mDirectionX, mLastPosY + mDirectionY);
-				bool possil2 = CanMoveTo(mLastPosX + nx0, mLastPosY + ny0);
-				bool possil3 = CanMoveTo(mLastPosX + nx1, mLastPosY + ny1);
+				bool canGoStraight = CanMoveTo(mLastPosX + mDirectionX, mLastPosY + mDirectionY);
+				bool canTurnLeft = CanMoveTo(mLastPosX + nx0, mLastPosY + ny0);
+				bool canTurnRight = CanMoveTo(mLastPosX + nx1, mLastPosY + ny1);
 				int canMoveCount = 0;
-				if (possil1) canMoveCount++;
-				if (possil2) canMoveCount++;
-				if (possil3) canMoveCount++;
+				if (canGoStraight) canMoveCount++;
+				if (canTurnLeft) canMoveCount++;
+				if (canTurnRight) canMoveCount++;
 				
 				
 				// At a dead end or a fork the mouse goes on only if the buffered gesture chooses
 				// an open exit; otherwise it stops.
 				if (canMoveCount != 1)
 				{
-					if (possil1 && fdx == mDirectionX && fdy == mDirectionY)
+					if (canGoStraight && fdx == mDirectionX && fdy == mDirectionY)
 					{}
-					else if (possil2 && fdx == nx0 && fdy == ny0)
+					else if (canTurnLeft && fdx == nx0 && fdy == ny0)
 					{
 						mDirectionX = nx0;
 						mDirectionY = ny0;
 					}
-					else if (possil3 && fdx == nx1 && fdy == ny1)
+					else if (canTurnRight && fdx == nx1 && fdy == ny1)
 					{
 						mDirectionX = nx1;
 						mDirectionY = ny1;
@@ -260,13 +260,13 @@ public class UserControlled : MovingGameObject
 						mDirectionY = 0;
 					}
 				}
-				else if (possil1)
+				else if (canGoStraight)
 				{
 					// Cannot be reached, since the enclosing check already ruled out moving
 					// straight ahead.
 					continue;
 				}
-				else if (possil2)
+				else if (canTurnLeft)
 				{
 					mDirectionX = nx0;
 					mDirectionY = ny0;

@@ -110,7 +110,7 @@ public class ASHelper {
 		return orthosize*2.0f;
 	}
 	public static float OrthoSize2ViewWidth(float orthosize) {
-		return orthosize*2.0f*(float)Screen.width/(float)Screen.height;
+		return orthosize*2.0f*Screen.width/Screen.height;
 	}
 	public static float ViewWidth2OrthoSize(float width) {
 		return width * Screen.height / (2 * Screen.width);
@@ -120,7 +120,7 @@ public class ASHelper {
 	}
 
 	public static float GetScreenRatio() {
-		return (float)Screen.width/(float)Screen.height;
+		return (float)Screen.width/Screen.height;
 	}
 
 	/// <summary>
@@ -151,7 +151,7 @@ public class ASHelper {
 	/// call before the reset overwrites the saved matrix.
 	/// </summary>
 	public static void SetGUIMatrix() {
-		float sy = (float)Screen.height / GUIHeight();
+		float sy = Screen.height / GUIHeight();
 		Matrix4x4 m = Matrix4x4.TRS(new Vector3(0,0,0),Quaternion.identity, new Vector3(sy,sy,1.0f));
 		mOriginalGUIMatrix = GUI.matrix;
 		GUI.matrix = m;

@@ -333,7 +333,7 @@ public class AIControlled : MovingGameObject
             {
                 // Fleeing but out of sight, the target eases from run to search speed along the
                 // path. With 5 cells at index 2: 4*0.5 + 0.7*0.5 = 2.35.
-                float parpath = (float)pathIDX / (float)(currentPath.Count - 1);
+                float parpath = (float)pathIDX / (currentPath.Count - 1);
 
                 targetSpeed = RunAwaySpeed * (1.0f - parpath) + SearchingSpeed * parpath;
             }
@@ -457,7 +457,7 @@ public class CatchMiceGame : Singleton<CatchMiceGame>
         else if (ent.y == height - 1)
             dy = -1;
 
-        Cat.GetComponent<UserControlled>().SetPos(ent.x, ent.y, dx, dy);
+        Cat.SetPos(ent.x, ent.y, dx, dy);
 
         for (int i = 0; i < 30; i++)
         {

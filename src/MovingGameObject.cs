@@ -72,8 +72,8 @@ public class MovingGameObject : MonoBehaviour
 	public Vector2i GetRoundedPosition()
 	{
 		return new Vector2i
-			((int)((float)mLastPosX +  Mathf.Round(mPosPar)*mDirectionX),
-			 (int)((float)mLastPosY + Mathf.Round(mPosPar)*mDirectionY));
+			((int)(mLastPosX +  Mathf.Round(mPosPar)*mDirectionX),
+			 (int)(mLastPosY + Mathf.Round(mPosPar)*mDirectionY));
 	}
 	
 	/// <summary>

@@ -24,7 +24,7 @@ public class MovingMazeCameraControl : MonoBehaviour
 		mMinZ = this.transform.position.z;
 		MazeBase maze = Singleton<LabyrinthInstance>.Instance.GetLabyrinth();
 		// camcenter uses the maze width for both coordinates.
-		camcenter = new Vector3((float)maze.GetWidth()*0.5f, -maze.GetWidth()*4);
+		camcenter = new Vector3(maze.GetWidth()*0.5f, -maze.GetWidth()*4);
 	}
 	
 	
@@ -95,7 +95,7 @@ public class MovingMazeCameraControl : MonoBehaviour
 			
 			float h = Mathf.Tan(FOV * 0.5f * Mathf.Deg2Rad);
 			// vertical = horizontal/(screen.width/screen.height)
-			float r = (float)Screen.width / (float)Screen.height;
+			float r = (float)Screen.width / Screen.height;
 			h = h / r;
 			h = h * 1.10f; // 10% more space!
 			

@@ -41,17 +41,17 @@ public class PackageDesc
 	{
 		// 16 levels per page, so level 17 is on page 1. A level id at or beyond GetLevelCount()
 		// runs past the end of pages.
-		int pageid = (int)(levelid / (GetPageRows() * GetPageColumns()));
+		int pageid = levelid / (GetPageRows() * GetPageColumns());
 		return pages[pageid].width;
 	}
 	public int GetLevelHeight(int levelid)
 	{
-		int pageid = (int)(levelid / (GetPageRows() * GetPageColumns()));
+		int pageid = levelid / (GetPageRows() * GetPageColumns());
 		return pages[pageid].height;
 	}
 	public Color GetLevelColor(int levelid)
 	{
-		int pageid = (int)(levelid / (GetPageRows() * GetPageColumns()));
+		int pageid = levelid / (GetPageRows() * GetPageColumns());
 		return pages[pageid].color;
 	}
 	

@@ -87,7 +87,7 @@ public class PureMazeGame : Singleton<PureMazeGame>
 			edy = -1;
 		}
 
-		Mouse.GetComponent<UserControlled>().SetPos(entrance.x, entrance.y, 0, 0);
+		Mouse.SetPos(entrance.x, entrance.y, 0, 0);
 		
 		PathFinder finder = new PathFinder();
 		ApeTimer.StartClock();

@@ -139,8 +139,7 @@ public class ASHelper {
 	/// easing in and out.
 	/// </summary>
 	public static float Sigmoid(float t) {
-		float s = 0.5f + Mathf.Sin(-Mathf.PI/2.0f + Mathf.PI*Mathf.Clamp01(t)) * (1.0f/2.0f);
-		return s;
+		return 0.5f + Mathf.Sin(-Mathf.PI/2.0f + Mathf.PI*Mathf.Clamp01(t)) * (1.0f/2.0f);
 	}
 
 

@@ -71,7 +71,6 @@ public class BackgroundQuad : MonoBehaviour {
 		// Reading .mesh gives this object its own copy, so writing uv leaves the shared SpriteQuad
 		// unchanged.
 		Mesh m = GetComponent<MeshFilter>().mesh;
-		Vector2 campos = v;
 		// UVs scroll with camera position times MoveFactor, taken back through the quad's
 		// rotation; the UV span grows with zoom.
 		Vector2 newpos = Quaternion.Inverse(transform.rotation) * v * MoveFactor;

@@ -216,7 +216,7 @@ public class AIControlled : MovingGameObject
         if (y >= maze.GetHeight())
             return true;
 
-        return GetMaze().GetField(x, y);
+        return maze.GetField(x, y);
     }
 
     /// <summary>
@@ -345,11 +345,9 @@ public class AIControlled : MovingGameObject
             targetSpeed = SearchingSpeed;
         }
 
-        float blend = SpeedBlendValue;
-
         // Exponential smoothing per fixed step: from 0.7 toward 4, one step gives 0.7 + 0.017*3.3
         // ≈ 0.756.
-        mSpeed = mSpeed * (1.0f - blend) + targetSpeed * blend;
+        mSpeed = mSpeed * (1.0f - SpeedBlendValue) + targetSpeed * SpeedBlendValue;
         
         if ((UserObject.GetRealPosition() - GetRealPosition()).magnitude < UserObject.GetRadius() + GetRadius())
         {

@@ -269,8 +269,6 @@ public class DFSMaze : MazeBase
                 bool noWall = ((x - 1) % 2 == 0 && (y - 1) % 2 == 0);
                 SetField(x, y, !noWall);
             }
-
-        Vector2i entrance = GetEntrance();
     }
 
     Vector2i CellToField(Vector2i c)

@@ -26,9 +26,6 @@ public class IconCreationGame : Singleton<IconCreationGame>
     {
         Application.targetFrameRate = 60;
 
-        int width = Width;
-        int height = Height;
-
         ApeTimer.StartClock();
 
         // Seed 0 gives the same layout every run. Width and Height are cell counts; the maze has
@@ -53,20 +50,16 @@ public class IconCreationGame : Singleton<IconCreationGame>
 
         if (ent.x == 0)
             dx = 1;
-        else if (ent.x == width - 1)
+        else if (ent.x == Width - 1)
             dx = -1;
         else if (ent.y == 0)
             dy = 1;
-        else if (ent.y == height - 1)
+        else if (ent.y == Height - 1)
             dy = -1;
-
-        PathFinder tmpPathFinder = new PathFinder();
 
         Vector3 dir = new Vector3(1.0f, 1.0f, -2.1f);
 
-        int addRectY = 0;
-
-        Vector3 pos = new Vector3(Maze.GetWidth() * 0.5f + addRectY, Maze.GetHeight() * 0.5f + addRectY, 0.0f);
+        Vector3 pos = new Vector3(Maze.GetWidth() * 0.5f, Maze.GetHeight() * 0.5f, 0.0f);
 
 
         dir.Normalize();

@@ -388,7 +388,7 @@ public class LabyrinthInstance : Singleton<LabyrinthInstance> {
     Mesh CreateWall() {
         Mesh m = new Mesh();
         float s = PathSegmentLength * 0.5f;
-        float hw = PathWidth * 0.5f; ;
+        float hw = PathWidth * 0.5f;
         // An L-shaped square: the full square minus a PathWidth/2 square cut from the (-s, -s)
         // corner.
         Vector3[] v = { new Vector3(-s + hw, -s, 0.0f),
@@ -405,7 +405,7 @@ public class LabyrinthInstance : Singleton<LabyrinthInstance> {
     Mesh CreateWay00() {
         Mesh m = new Mesh();
         float s = PathSegmentLength * 0.5f;
-        float hw = PathWidth * 0.5f; ;
+        float hw = PathWidth * 0.5f;
         Vector3[] v = { new Vector3(-s + hw, -s, WallHeight),
                       new Vector3(s, -s, WallHeight),
                       new Vector3(s, s, WallHeight),
@@ -421,7 +421,7 @@ public class LabyrinthInstance : Singleton<LabyrinthInstance> {
     Mesh CreateFloor00() {
         Mesh m = new Mesh();
         float s = PathSegmentLength * 0.5f;
-        float hw = PathWidth * 0.5f; ;
+        float hw = PathWidth * 0.5f;
         Vector3[] v = { new Vector3(-s, -s, 0.0f),
                       new Vector3(-s + hw, -s, 0.0f),
                       new Vector3(-s + hw, -s + hw, 0.0f),
@@ -434,7 +434,7 @@ public class LabyrinthInstance : Singleton<LabyrinthInstance> {
     Mesh CreateWall00() {
         Mesh m = new Mesh();
         float s = PathSegmentLength * 0.5f;
-        float hw = PathWidth * 0.5f; ;
+        float hw = PathWidth * 0.5f;
         // A vertical corner along the two inner edges of the cut-out square in CreateFloor00. The
         // bottom row is at z=0 and the top row at WallHeight.
         Vector3[] v = { new Vector3(-s, -s + hw, 0.0f),
@@ -479,7 +479,7 @@ public class LabyrinthInstance : Singleton<LabyrinthInstance> {
     Mesh CreateFloor0010() {
         Mesh m = new Mesh();
         float s = PathSegmentLength * 0.5f;
-        float hw = PathWidth * 0.5f; ;
+        float hw = PathWidth * 0.5f;
         int[] t = { 0, 3, 1, 1, 3, 2 };
         Vector3[] v = { new Vector3(-s, -s, 0.0f),
                       new Vector3(s, -s, 0.0f),
@@ -493,7 +493,7 @@ public class LabyrinthInstance : Singleton<LabyrinthInstance> {
     Mesh CreateWall0010() {
         Mesh m = new Mesh();
         float s = PathSegmentLength * 0.5f;
-        float hw = PathWidth * 0.5f; ;
+        float hw = PathWidth * 0.5f;
         // A single vertical quad along y = -s + hw, facing the open side without a winding flip.
         int[] t = { 0, 1, 2, 2, 1, 3 };
         Vector3[] v = { new Vector3(-s, -s + hw, 0.0f),
@@ -577,7 +577,7 @@ public class LabyrinthInstance : Singleton<LabyrinthInstance> {
     Mesh CreateFloor001011() {
         Mesh m = new Mesh();
         float s = PathSegmentLength * 0.5f;
-        float hw = PathWidth * 0.5f; ;
+        float hw = PathWidth * 0.5f;
         Vector3[] v = { new Vector3(s - hw, s, 0.0f),
                       new Vector3(s, s, 0.0f),
                       new Vector3(s, -s, 0.0f),

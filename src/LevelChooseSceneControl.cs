@@ -81,7 +81,6 @@ public class LevelChooseSceneControl : MonoBehaviour
 
 	UpdateButtonPositions();
 
-	int next = PrettyMazeGlobal.CurrentPackage;
 	int cspage = PrettyMazeGlobal.GetLastLevelPlayedForSize(PrettyMazeGlobal.CurrentSizeID);
 	if(cspage == -1)
 	    cspage = 0;
@@ -101,8 +100,6 @@ public class LevelChooseSceneControl : MonoBehaviour
 	// the size of every button.
 	BoxCollider bc = myButton.GetComponent<BoxCollider>();
 	float w = bc.size.x * bc.transform.lossyScale.x;
-	float buttonh = bc.size.y * bc.transform.lossyScale.y;
-	float bw = w * SizeMul * 3;
 	float bh = w * SizeMul * Rows;
 
 	float pageW= GetPageDistance(scrwidth, bh, w);
@@ -169,7 +166,6 @@ public class LevelChooseSceneControl : MonoBehaviour
 
 	    LevelButton m = levelButtons[i];
 
-	    ColliderButton b2 = m.GetComponent<ColliderButton>();
 	    
 	    
 	    float scrollw = -bw*0.5f;
@@ -300,8 +296,6 @@ public class LevelChooseSceneControl : MonoBehaviour
 	
 		BoxCollider bc = myButton.GetComponent<BoxCollider>();
 		float w = bc.size.x * bc.transform.lossyScale.x;
-		float buttonh = bc.size.y * bc.transform.lossyScale.y;
-		float bw = w * SizeMul * 3;
 		float bh = w * SizeMul * Rows;
 
 	// Size of a page

@@ -32,8 +32,7 @@ public class MovingGameObject : MonoBehaviour
 	}
 	public Vector2 GetSpeed2()
 	{
-		Vector2 ret = new Vector2(mSpeed * mDirectionX, mSpeed * mDirectionY);
-		return ret;
+		return new Vector2(mSpeed * mDirectionX, mSpeed * mDirectionY);
 	}
 	protected MazeBase GetMaze()
 	{

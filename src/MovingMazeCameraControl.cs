@@ -91,8 +91,6 @@ public class MovingMazeCameraControl : MonoBehaviour
 		// divided by the aspect ratio.
 		if (Screen.width >= Screen.height)
 		{
-			const float mazeBorder = 0.75f;
-			
 			float h = Mathf.Tan(FOV * 0.5f * Mathf.Deg2Rad);
 			// vertical = horizontal/(screen.width/screen.height)
 			float r = (float)Screen.width / Screen.height;

@@ -28,8 +28,7 @@ public class PackageChooserControl : MonoBehaviour {
 
 	int i=0;
 	BoxCollider bc = PackageButton.GetComponent<BoxCollider>();
-	float h = bc.size.y * bc.transform.lossyScale.y ;
-	ButtonHeight = h;
+	ButtonHeight = bc.size.y * bc.transform.lossyScale.y ;
 	// Buttons are stacked top down from half the total height, one button height apart.
 	float th = ButtonHeight * PrettyMazeGlobal.Packages.Count;
 
@@ -48,7 +47,6 @@ public class PackageChooserControl : MonoBehaviour {
 
 	    
 	    go.SetActive(true);
-	    TextMesh tm = go.GetComponentInChildren<TextMesh>();
 
 	    pb.Name.text = ps.name;
 	    pb.Description.text = ps.desc;
@@ -77,12 +75,11 @@ public class PackageChooserControl : MonoBehaviour {
     // Finds what size was clicked.
     private int GetButtonID(Vector3 p)
     {
-	float bh = ButtonHeight;
 	for(int i=0;i<buttons.Count;i++)
 	{
 	    PackageButton c = buttons[i];
 	    float d = Mathf.Abs(c.transform.position.y - p.y);
-	    if(d < bh*0.5f)
+	    if(d < ButtonHeight*0.5f)
 	    {
 		return i;
 	    }

@@ -33,8 +33,6 @@ public class PureMazeGame : Singleton<PureMazeGame>
 		
 		
 		Application.targetFrameRate = 30;
-		int packID = PrettyMazeGlobal.CurrentPackage;
-		int levelID = PrettyMazeGlobal.CurrentLevel;
 
 		foreach (Camera cam in Camera.allCameras)
 		{

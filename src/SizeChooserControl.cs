@@ -31,8 +31,7 @@ public class SizeChooserControl : MonoBehaviour {
 
 	int i=0;
 	BoxCollider bc = PackageButton.GetComponent<BoxCollider>();
-	float h = bc.size.y * bc.transform.lossyScale.y ;
-	ButtonHeight = h;
+	ButtonHeight = bc.size.y * bc.transform.lossyScale.y ;
 	float th = ButtonHeight * PrettyMazeGlobal.Sizes.Count;
 
 	buttons = new List<PackageButton>();
@@ -48,7 +47,6 @@ public class SizeChooserControl : MonoBehaviour {
 
 
 	    go.SetActive(true);
-	    TextMesh tm = go.GetComponentInChildren<TextMesh>();
 	    pb.Name.text = ps.Name + "  " + ps.Size.x + " x " + ps.Size.y;
 	    pb.Name.color  = ps.SColor;
 	    // Get Done for ps
@@ -73,12 +71,11 @@ public class SizeChooserControl : MonoBehaviour {
     // Finds what size was clicked.
     private int GetButtonID(Vector3 p)
     {
-	float bh = ButtonHeight;
 	for(int i=0;i<buttons.Count;i++)
 	{
 	    PackageButton c = buttons[i];
 	    float d = Mathf.Abs(c.transform.position.y - p.y);
-	    if(d < bh*0.5f)
+	    if(d < ButtonHeight*0.5f)
 	    {
 		return i;
 	    }

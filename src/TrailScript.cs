@@ -29,13 +29,10 @@ public class TrailScript : MonoBehaviour
 		else
 		{
 			float time = (InitTime - TimeLeft) / InitTime;
-			float w = 1.0f;
 			// Width stays at full until 30% of the life is left, then shrinks to zero, squared for
 			// an ease-out.
 			float s = Mathf.Clamp01((1.0f - time) / 0.7f);
-			time = Mathf.Min(w, s);
-			MeshRenderer mr = GetComponent<MeshRenderer>();
-			
+			time = Mathf.Min(1.0f, s);
 			time = time * time;
 			transform.localScale = new Vector3(time, this.YSize, 0.1f);
 		}
